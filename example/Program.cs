@@ -117,13 +117,15 @@ namespace Example
             Engine.RunFrame();
             PrintScroll(world);
 
-            Step("Text typed, the selection lost, then a press on the chat log");
+            Step("Text typed, the selection lost, then a press on the chat log and two frames");
             TMP_InputField field = world.chat.inputField;
             field.text = "hello";
             EventSystem.current.SetSelectedGameObject(null);
             world.ChatLog.GetComponent<EventTrigger>().OnPointerDown(new BaseEventData(EventSystem.current));
+            Engine.RunFrame();
+            Engine.RunFrame();
             Print($"selection {EventSystem.current.currentSelectedGameObject.name}, focused {field.isFocused}, " +
-                $"caret {field.caretPosition}, select-all on focus {field.onFocusSelectAll}");
+                $"caret {field.caretPosition}, selected from {field.selectionAnchorPosition}, select-all on focus {field.onFocusSelectAll}");
 
             Step("The scrollbar selected, then a frame");
             EventSystem.current.SetSelectedGameObject(world.Scrollbar.gameObject);

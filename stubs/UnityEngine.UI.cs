@@ -218,15 +218,39 @@ namespace TMPro
     public class TMP_InputField : Selectable
     {
         private bool activated;
+        private bool activateNextUpdate;
+        private int anchor;
+        private int caret;
 
         public string text { get; set; } = "";
-        public int caretPosition { get; set; }
+        /// <summary>Setting the caret also moves the selection's anchor there, selecting nothing.</summary>
+        public int caretPosition { get => caret; set => caret = anchor = value; }
+        /// <summary>Where the selected text starts; equal to the caret while nothing is selected.</summary>
+        public int selectionAnchorPosition => anchor;
         public bool onFocusSelectAll { get; set; } = true;
 
         /// <summary>True once activated, for as long as the field stays the EventSystem's selection.</summary>
         public bool isFocused => activated && EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject;
 
-        public void ActivateInputField() => activated = true;
+        /// <summary>Only asks for activation; the field activates in its next LateUpdate.</summary>
+        public void ActivateInputField() => activateNextUpdate = true;
+
+        /// <summary>
+        /// The asked-for activation of a field not yet focused. It reads onFocusSelectAll now, and
+        /// when that is set, selects the whole text.
+        /// </summary>
+        private void LateUpdate()
+        {
+            if (!activateNextUpdate) return;
+            activateNextUpdate = false;
+            if (isFocused) return;
+            activated = true;
+            if (onFocusSelectAll)
+            {
+                anchor = 0;
+                caret = text.Length;
+            }
+        }
 
         public override void OnDeselect(BaseEventData eventData) => activated = false;
     }

@@ -110,8 +110,9 @@ namespace UnityEngine
     public static class Engine
     {
         /// <summary>
-        /// One frame: Start once for each behaviour not yet started, then Update on every live
-        /// behaviour in the order they were added, then the deferred destroys and the layout.
+        /// One frame: Start once for each behaviour not yet started, then Update and then LateUpdate
+        /// on every live behaviour in the order they were added, then the deferred destroys and
+        /// the layout.
         /// </summary>
         public static void RunFrame()
         {
@@ -122,6 +123,7 @@ namespace UnityEngine
                 b.Send("Start");
             }
             foreach (MonoBehaviour b in behaviours.Where(Object.live.Contains)) b.Send("Update");
+            foreach (MonoBehaviour b in behaviours.Where(Object.live.Contains)) b.Send("LateUpdate");
             Object.DestroyPending();
             Canvas.ForceUpdateCanvases();
             Input.axes.Clear();

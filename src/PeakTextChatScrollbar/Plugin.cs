@@ -30,6 +30,9 @@ namespace PeakTextChatScrollbar
         // PeakTextChat display instance (tracked so the input can be refocused)
         private static TextChatDisplay chatInstance;
 
+        // The field's select-all on focus from before RefocusInput turned it off; null when none waits
+        private static bool? savedOnFocusSelectAll;
+
         // Cached rounded sprite for UI elements
         private static Sprite roundedSprite;
 
@@ -188,8 +191,9 @@ namespace PeakTextChatScrollbar
         /// Prefix: while chat is blocking input and the selected UI object belongs to the
         /// chat display, reset framesSinceInputBlocked to -1 so the chat stays open.
         ///
-        /// Postfix: while chat is blocking input, keep the cursor unlocked and visible and
-        /// scroll the chat log with the mouse wheel.
+        /// Postfix: once the input field is focused, give it back the select-all on focus that
+        /// RefocusInput turned off. While chat is blocking input, keep the cursor unlocked and
+        /// visible and scroll the chat log with the mouse wheel.
         /// </summary>
         [HarmonyPatch]
         private static class ChatUpdatePatch
@@ -217,6 +221,9 @@ namespace PeakTextChatScrollbar
             [HarmonyPostfix]
             private static void Postfix(TextChatDisplay __instance)
             {
+                // The field activates on its next update after RefocusInput; select-all on focus
+                // comes back only once it is focused, so that activation selects no text.
+                if (__instance.inputField != null && __instance.inputField.isFocused) RestoreOnFocusSelectAll(__instance.inputField);
                 if (__instance.isBlockingInput)
                 {
                     // handle locking
@@ -312,6 +319,7 @@ namespace PeakTextChatScrollbar
             // Undo our ScrollRect surgery
             try { Teardown(); }
             catch (System.Exception e) { Log.LogError($"Teardown failed: {e}"); }
+            RestoreOnFocusSelectAll(chatInstance != null ? chatInstance.inputField : null);
             // Cleared so a later load sets the UI up again instead of treating the instance as
             // done.
             lastSetup = null;
@@ -348,8 +356,9 @@ namespace PeakTextChatScrollbar
         /// <summary>
         /// Called when the user clicks the chat log or our scrollbar.
         /// Gives keyboard focus back to the chat input field and keeps input blocked.
-        /// onFocusSelectAll is turned off while selecting and activating the field,
-        /// then restored, and the caret is moved to the end of the text.
+        /// onFocusSelectAll is turned off while selecting and activating the field, and the
+        /// caret is moved to the end of the text. The field activates on its next update, so
+        /// the chat's Update restores onFocusSelectAll once the field is focused.
         /// </summary>
         private static void RefocusInput()
         {
@@ -366,18 +375,25 @@ namespace PeakTextChatScrollbar
                     return;
                 }
 
-                bool previousOnFocusSelectAll = inputField.onFocusSelectAll;
+                // A second press before the field activates finds it off and keeps the first value.
+                savedOnFocusSelectAll = savedOnFocusSelectAll ?? inputField.onFocusSelectAll;
                 // With select-all on focus left on, activating the field would highlight the typed
                 // text and the next keystroke would replace it.
                 inputField.onFocusSelectAll = false;
                 EventSystem.current.SetSelectedGameObject(inputField.gameObject);
                 inputField.ActivateInputField();
-                inputField.onFocusSelectAll = previousOnFocusSelectAll;
                 inputField.caretPosition = inputField.text.Length;
                 // Set on both paths so clicking the log or the scrollbar keeps the chat open.
                 inst.isBlockingInput = true;
             }
             catch (System.Exception e) { Log.LogError($"RefocusInput failed: {e}"); }
+        }
+
+        /// <summary>Gives the field back the select-all on focus that RefocusInput turned off.</summary>
+        private static void RestoreOnFocusSelectAll(TMP_InputField inputField)
+        {
+            if (savedOnFocusSelectAll.HasValue && inputField != null) inputField.onFocusSelectAll = savedOnFocusSelectAll.Value;
+            savedOnFocusSelectAll = null;
         }
 
         private static void Teardown()

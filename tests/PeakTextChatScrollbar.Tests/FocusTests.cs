@@ -16,20 +16,27 @@ namespace PeakTextChatScrollbar.Tests
             Field.text = "hello";
             Press(world.ChatLog, up: false);
             Assert.Same(Field.gameObject, EventSystem.current.currentSelectedGameObject);
-            Assert.Equal((true, 5, true, true), (Field.isFocused, Field.caretPosition, Field.onFocusSelectAll, world.chat.isBlockingInput));
+            // The field activates at the end of the press's frame; the chat's next Update follows.
+            Engine.RunFrame();
+            Engine.RunFrame();
+            Assert.Equal((true, 5, 5, true, true), (Field.isFocused, Field.caretPosition, Field.selectionAnchorPosition, Field.onFocusSelectAll, world.chat.isBlockingInput));
 
             foreach (bool up in new[] { false, true })
             {
                 EventSystem.current.SetSelectedGameObject(world.Scrollbar.gameObject);
                 Press(world.Scrollbar.transform, up);
+                Engine.RunFrame();
                 Assert.True(Field.isFocused);
             }
+            Engine.RunFrame();
+            Assert.True(Field.onFocusSelectAll);
         }
 
         [Fact]
         public void RefocusOnlyKeepsTheChatOpenWhenFocusedAndDoesNothingWithoutEventSystemOrField()
         {
             Press(world.ChatLog, up: false);
+            Engine.RunFrame();
             Field.text = "hello";
             Field.caretPosition = 2;
             world.chat.isBlockingInput = false;

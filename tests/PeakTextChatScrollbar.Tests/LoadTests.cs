@@ -31,8 +31,11 @@ namespace PeakTextChatScrollbar.Tests
             Assert.Contains("Plugin PeakTextChatScrollbar is loaded!", log.ToString());
             Assert.All(targets, target => Assert.Contains(Plugin.Id, Harmony.GetPatchInfo(target).Owners));
 
+            // Pressed in the frame of the unload, the field still gets its select-all on focus back.
+            world.ChatLog.GetComponent<EventTrigger>().OnPointerDown(new BaseEventData(EventSystem.current));
             world.Unload();
             Assert.Contains("Plugin PeakTextChatScrollbar is unloaded!", log.ToString());
+            Assert.True(world.chat.inputField.onFocusSelectAll);
             Assert.All(targets, target => Assert.DoesNotContain(Plugin.Id, Harmony.GetPatchInfo(target)?.Owners ?? Enumerable.Empty<string>()));
             // Unpatched, the chat closes though one of its objects is selected, and the cursor is taken.
             world.OpenChat();
