@@ -48,7 +48,7 @@ namespace PeakTextChatScrollbar
         public class ViewportSweeper : MonoBehaviour
         {
             /// <summary>
-            /// Set only by AIUI after the content container exists; while it is null the sweeper
+            /// Set only by BuildScrollUI after the content container exists; while it is null the sweeper
             /// does nothing.
             /// </summary>
             public RectTransform targetContent;
@@ -97,7 +97,7 @@ namespace PeakTextChatScrollbar
             public ScrollRect scrollRect;
 
             /// <summary>
-            /// Start rather than Awake because AIUI assigns the fields after AddComponent; Awake
+            /// Start rather than Awake because BuildScrollUI assigns the fields after AddComponent; Awake
             /// would run inside AddComponent and see them null.
             /// </summary>
             private void Start()
@@ -126,7 +126,7 @@ namespace PeakTextChatScrollbar
 
             /// <summary>
             /// The handle size is set again every frame so it stays at 0.25 and matches the
-            /// handle's 0.25 anchor in AIUI.
+            /// handle's 0.25 anchor in BuildScrollUI.
             /// </summary>
             private void Update()
             {
@@ -336,7 +336,7 @@ namespace PeakTextChatScrollbar
                 if (cl == null || vp == null) return false;
                 chatInstance = inst; chatlog = cl; viewport = vp;
                 // A ScrollContent already under the viewport means the scroll UI was built before.
-                // It is torn down first so AIUI never nests a second container.
+                // It is torn down first so BuildScrollUI never nests a second container.
                 if (viewport.Find("ScrollContent") != null)
                 {
                     Log.LogInfo("Found stale scroll UI, rebuilding");
@@ -345,7 +345,7 @@ namespace PeakTextChatScrollbar
                 }
                 // Raised to the 5000-message history limit for the chat.
                 inst.maxMessages = 5000;
-                AIUI();
+                BuildScrollUI();
                 lastSetup = inst;
                 Log.LogInfo("Scrollbar UI built");
                 return true;
@@ -399,7 +399,7 @@ namespace PeakTextChatScrollbar
         private static void Teardown()
         {
             if (chatlog == null || viewport == null) return;
-            // Lets Border and Shadow receive raycasts again after AIUI switched them off.
+            // Lets Border and Shadow receive raycasts again after BuildScrollUI switched them off.
             SetOverlayRaycasts(true);
 
             Transform content = viewport.Find("ScrollContent");
@@ -529,7 +529,7 @@ namespace PeakTextChatScrollbar
             }
         }
 
-        private static void AIUI()
+        private static void BuildScrollUI()
         {
             // Overlay objects share the chat log's footprint; leaving them raycast-blocking
             // would keep clicks from reaching the chat log and its scrollbar underneath.
